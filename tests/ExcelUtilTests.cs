@@ -29,7 +29,7 @@ public class ExcelUtilTests : IDisposable {
 	}
 
 	// Sheet "S": title row 1 (id, name, id again, flag, calc), data from row 2 with a missing row
-	// and a row of empty text. Sheet "T": title "a" on row 2, data "x" and "y" on rows 3 and 4.
+	// and a row of empty text, the last row with an error and a formula whose result is an error. Sheet "T": title "a" on row 2, data "x" and "y" on rows 3 and 4.
 	private string SaveSample(string name) {
 		IWorkbook workbook = name.EndsWith(".xls") ? new HSSFWorkbook() : new XSSFWorkbook();
 		ISheet sheet = workbook.CreateSheet("S");
@@ -50,6 +50,10 @@ public class ExcelUtilTests : IDisposable {
 		sheet.CreateRow(3).CreateCell(1).SetCellValue("");
 		row = sheet.CreateRow(4);
 		row.CreateCell(0).SetCellValue(7);
+		row.CreateCell(3).SetCellErrorValue(FormulaError.NA.Code);
+		formula = row.CreateCell(4);
+		formula.SetCellFormula("1/0");
+		formula.SetCellErrorValue(FormulaError.DIV0.Code);
 		return Save(workbook, name);
 	}
 
@@ -95,10 +99,13 @@ public class ExcelUtilTests : IDisposable {
 		Assert.Contains("Same Title Name Error !!! title=id", log.ToString());
 		Assert.Equal(2, info.data.Count);
 		Assert.Equal(new Dictionary<string, string> { { "id", 1.5.ToString() }, { "name", "apple" }, { "flag", "True" }, { "calc", "3" } }, info.data[0]);
-		Assert.Equal(new Dictionary<string, string> { { "id", "7" }, { "name", "" }, { "flag", "" }, { "calc", "" } }, info.data[1]);
+		Assert.Equal(new Dictionary<string, string> { { "id", "7" }, { "name", "" }, { "flag", "#N/A" }, { "calc", "#DIV/0!" } }, info.data[1]);
 
 		Row first = info.ToList<Row>()[0];
 		Assert.Equal((1.5, "apple", true, 3), (first.id, first.name, first.flag, first.calc));
+
+		Assert.Equal("", ExcelUtil.Instance.Read(SaveSample(name), "Missing").sheetName);
+		Assert.Contains("Not exist sheet. Missing", log.ToString());
 	}
 
 	[Fact]

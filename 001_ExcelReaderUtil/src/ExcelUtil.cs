@@ -269,6 +269,10 @@ namespace ExcelReader.Util
 
             //item取得
 			ISheet sheet = workbook.GetSheet(sheetName);
+			if (sheet == null) {
+				Debug.LogError("Not exist sheet. " + sheetName);
+				return exi;
+			}
 			
 			//行
 			exi.titleRowNo = ttlRowNo;
@@ -293,7 +297,7 @@ namespace ExcelReader.Util
 			}
            
            //開く
-           FileStream file = System.IO.File.Open(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
+           using FileStream file = System.IO.File.Open(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
            //ExcelワークブックにExcelファイルを設定
            IWorkbook workbook = null;
 
@@ -371,6 +375,9 @@ namespace ExcelReader.Util
 				// A formula cell is read through its cached result type, so the value is whatever
 				// was last calculated and saved in the file.
 				itemStr = GetCellString(itemCell.CachedFormulaResultType, itemCell);
+			//error
+			}else if(type == CellType.Error){
+				itemStr = FormulaError.ForInt(itemCell.ErrorCellValue).String;
 
 			//それ以外は文字列
 			}else{
@@ -391,9 +398,9 @@ namespace ExcelReader.Util
 
 			for(int i=0;i<row.LastCellNum;i++){
 				if(row.GetCell(i) != null){
-					// StringCellValue is read without checking the cell type, so a numeric title
-					// cell can throw here.
-					string tmpStr = row.GetCell(i).StringCellValue;
+					// A title cell is turned into text like a data cell, so a number such as a year
+					// is a title too.
+					string tmpStr = GetCellString(row.GetCell(i).CellType, row.GetCell(i));
 					//文字だけを取得する
 					if(string.IsNullOrEmpty(tmpStr)) continue;
 
