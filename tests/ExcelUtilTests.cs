@@ -93,7 +93,8 @@ public class ExcelUtilTests : IDisposable {
 	[InlineData("book.xls")]
 	[InlineData("book.xlsx")]
 	public void ReadGivesTitlesAndRowsAsText(string name) {
-		ExcelSheetInfo info = ExcelUtil.Instance.Read(SaveSample(name), "S");
+		string path = SaveSample(name);
+		ExcelSheetInfo info = ExcelUtil.Instance.Read(path, "S");
 		Assert.Equal("S", info.sheetName);
 		Assert.Equal(new Dictionary<string, int> { { "id", 0 }, { "name", 1 }, { "flag", 3 }, { "calc", 4 } }, info.titleList);
 		Assert.Contains("Same Title Name Error !!! title=id", log.ToString());
@@ -104,7 +105,7 @@ public class ExcelUtilTests : IDisposable {
 		Row first = info.ToList<Row>()[0];
 		Assert.Equal((1.5, "apple", true, 3), (first.id, first.name, first.flag, first.calc));
 
-		Assert.Equal("", ExcelUtil.Instance.Read(SaveSample(name), "Missing").sheetName);
+		Assert.Equal("", ExcelUtil.Instance.Read(path, "Missing").sheetName);
 		Assert.Contains("Not exist sheet. Missing", log.ToString());
 	}
 
