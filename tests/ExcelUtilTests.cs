@@ -29,7 +29,8 @@ public class ExcelUtilTests : IDisposable {
 	}
 
 	// Sheet "S": title row 1 (id, name, id again, flag, calc), data from row 2 with a missing row
-	// and a row of empty text, the last row with an error and a formula whose result is an error. Sheet "T": title "a" on row 2, data "x" and "y" on rows 3 and 4.
+	// and a row of empty text; the last row holds an error and a formula whose result is an error.
+	// Sheet "T": title "a" on row 2, data "x" and "y" on rows 3 and 4.
 	private string SaveSample(string name) {
 		IWorkbook workbook = name.EndsWith(".xls") ? new HSSFWorkbook() : new XSSFWorkbook();
 		ISheet sheet = workbook.CreateSheet("S");
