@@ -195,7 +195,7 @@ namespace ExcelReader.Util
 			EditorGUILayout.LabelField("recently file", GUILayout.Width(90f));
 			
 			EditorGUI.BeginChangeCheck();
-			selectIndex = EditorGUILayout.Popup(selectIndex, recently_paths ); ;
+			selectIndex = EditorGUILayout.Popup(selectIndex, recently_paths );
 			if (EditorGUI.EndChangeCheck() ){
 				guiFile_ = recently_paths[selectIndex];
 				guiFile_ = guiFile_.Replace( "\\", "/" );
